@@ -1,0 +1,135 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the bench changes pending since the last load and sends them to the server when Save is
+/// pressed.
+/// </summary>
+public class SaveLab : MonoBehaviour
+{
+    public static SaveLab Instance;
+
+    [HideInInspector] public List<DragAndDrop> CurrentItem = new List<DragAndDrop>();
+    [HideInInspector] public List<DragAndDrop> ItemToInsert = new List<DragAndDrop>();
+    [HideInInspector] public List<DragAndDrop> ItemToUpdate = new List<DragAndDrop>();
+    [HideInInspector] public List<DragAndDrop> ItemToDelete = new List<DragAndDrop>();
+
+    [SerializeField] private Transform DropArea;
+    [SerializeField] private Button SaveButton;
+    [SerializeField] private AlertPanel AlertPanel;
+    void Awake()
+    {
+        if (Instance == null) Instance = this;
+        else Destroy(gameObject);
+    }
+
+    void Start()
+    {
+        SaveButton.onClick.AddListener(SaveItems);
+    }
+
+    #region Saving Base On Item Status
+    /// <summary>
+    /// All inserts, updates and deletes are sent at once without waiting for each other, so their
+    /// order on the server is not fixed.
+    /// </summary>
+    private void SaveItems()
+    {
+        #region Insert Items
+        InsertItem();
+        #endregion
+
+        #region Update Items
+        UpdateItem();
+        #endregion
+
+        #region Delete Items
+        DeleteItem();
+        #endregion
+        // The bench reloads after a fixed 0.5 s, not after the requests finish; replies slower
+        // than that arrive after the reload.
+        StartCoroutine(ResetItems());
+    }
+    private void InsertItem()
+    {
+        foreach (var Item in ItemToInsert)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("query", "Insert_Experiment_Items");
+            form.AddField("experiment_id", PlayerPrefs.GetInt("ExperimentId"));
+            form.AddField("item_id", Item.itemId);
+            form.AddField("item_position", FormatPosition(Item.parentPos.anchoredPosition));
+            // Only the quaternion's x, y and z are sent; w is dropped.
+            form.AddField("item_rotation", FormatRotation(Item.parentPos.rotation));
+            form.AddField("item_scale", FormatScale(Item.parentPos.localScale));
+
+            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            {
+                AlertPanel.EnablePanel(result);
+                // Items leave the pending list only when their request succeeds, so failed ones
+                // are retried on the next save.
+                ItemToInsert.Remove(Item);
+            }));
+        }
+    }
+
+    private string FormatRotation(Quaternion Rotation)
+    {
+        return $"X:{Rotation.x},Y:{Rotation.y},Z:{Rotation.z}";
+    }
+
+    private string FormatScale(Vector3 Scale)
+    {
+        return $"X:{Scale.x},Y:{Scale.y},Z:{Scale.z}";
+    }
+
+    IEnumerator ResetItems()
+    {
+        yield return new WaitForSeconds(.5f);
+        CurrentItem.Clear();
+        GetLabItems.instance.GetItemInDropArea();
+    }
+    private void UpdateItem()
+    {
+        foreach (var Item in ItemToUpdate)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("query", "Update_Experiment_Items");
+            form.AddField("experiment_item_id", Item.selfId);
+            form.AddField("item_position", FormatPosition(Item.parentPos.anchoredPosition));
+
+            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            {
+                AlertPanel.EnablePanel(result);
+                ItemToUpdate.Remove(Item);
+            }));
+        }
+    }
+    private void DeleteItem()
+    {
+        foreach (var Item in ItemToDelete)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("query", "Delete_Experiment_Items");
+            form.AddField("experiment_item_id", Item.selfId);
+
+            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            {
+                AlertPanel.EnablePanel(result);
+                ItemToDelete.Remove(Item);
+                CurrentItem.Remove(Item);
+            }));
+        }
+    }
+    #endregion
+
+    private string FormatPosition(Vector2 Pos)
+    {
+        // Produces "X:12.5,Y:-3"; the number text follows the current culture, so a comma decimal
+        // separator would break parsing.
+        return $"X:{Pos.x},Y:{Pos.y}";
+    }
+}
