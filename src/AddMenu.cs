@@ -67,7 +67,7 @@ public class AddMenu : MonoBehaviour
         });
     }
 
-    void ShowingAddMenu(string TitleName)
+    public void ShowingAddMenu(string TitleName)
     {
         Title.text = TitleName;
         Fade(true, 1, DurationFade);

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.EventSystems;
 using TMPro;
 
