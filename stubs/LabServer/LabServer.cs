@@ -82,6 +82,8 @@ public static class LabServer
     }
 
     static T Find<T>(List<T> table, Func<T, bool> match) => table.FirstOrDefault(match) ?? throw new BadHttpRequestException("no such row");
+    /// <summary>The rows whose key is the value; the value is read first, so a missing field answers 400 on an empty table too.</summary>
+    static IEnumerable<T> Having<T>(List<T> table, Func<T, int> key, int value) => table.Where(row => key(row) == value);
     static int Next<T>(List<T> table, Func<T, int> id) => table.Count == 0 ? 1 : table.Max(id) + 1;
 
     static Dictionary<string, Func<Form, object>> Handlers(Db db, Dictionary<string, byte[]> files)
@@ -106,12 +108,12 @@ public static class LabServer
             unit_id = $"{u.unit_id}", u.name, u.description,
             LessonCount = $"{db.lessons.Count(l => l.unit_id == u.unit_id)}",
         }));
-        On("CurriculumData", "select_lessons", f => db.lessons.Where(l => l.unit_id == f.Int("unit_id")).Select(l => new
+        On("CurriculumData", "select_lessons", f => Having(db.lessons, l => l.unit_id, f.Int("unit_id")).Select(l => new
         {
             unit_id = $"{l.unit_id}", lesson_id = $"{l.lesson_id}", l.name, l.description,
             experimentCount = $"{db.experiments.Count(e => e.lesson_id == l.lesson_id)}",
         }));
-        On("CurriculumData", "select_experiments", f => db.experiments.Where(e => e.lesson_id == f.Int("lesson_id")).Select(e => new
+        On("CurriculumData", "select_experiments", f => Having(db.experiments, e => e.lesson_id, f.Int("lesson_id")).Select(e => new
         {
             lesson_id = $"{e.lesson_id}", experiment_id = $"{e.experiment_id}", e.name, e.description,
         }));
@@ -148,7 +150,7 @@ public static class LabServer
 
         // Lab items and the bench.
         On("LabItem", "Select_Item_Categories", f => db.categories);
-        On("LabItem", "Select_Item_From_Categories", f => db.items.Where(i => i.category_id == f.Int("categories_id")).Select(i =>
+        On("LabItem", "Select_Item_From_Categories", f => Having(db.items, i => i.category_id, f.Int("categories_id")).Select(i =>
         {
             var image = FirstImage(i.item_id);
             return new
@@ -191,7 +193,7 @@ public static class LabServer
             db.experiment_items.RemoveAll(p => p.item_id == itemId);
             return "Item deleted";
         });
-        On("LabItem", "Select_Item_From_Experiment", f => db.experiment_items.Where(p => p.experiment_id == f.Int("experiment_id")).Select(p => new
+        On("LabItem", "Select_Item_From_Experiment", f => Having(db.experiment_items, p => p.experiment_id, f.Int("experiment_id")).Select(p => new
         {
             p.experiment_item_id, p.experiment_id, p.item_id, p.position, image_url = FirstImage(p.item_id)?.image_url ?? "",
         }));
@@ -217,7 +219,7 @@ public static class LabServer
 
         // Procedure flow.
         On("ProcedureFlowData", "select_node_types", f => db.node_types);
-        On("ProcedureFlowData", "select_procedure_flow_nodes", f => db.nodes.Where(n => n.experiment_id == f.Int("experiment_id")).Select(n => new
+        On("ProcedureFlowData", "select_procedure_flow_nodes", f => Having(db.nodes, n => n.experiment_id, f.Int("experiment_id")).Select(n => new
         {
             n.node_id, n.experiment_id, n.type_id, n.title, n.content, n.position, n.image_url,
             type_name = db.node_types.FirstOrDefault(t => t.type_id == n.type_id)?.name ?? "",
