@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InBack, OutBack }
+    public enum Ease { Unset, OutQuad, InBack, OutBack }
 
     public class Tween
     {
@@ -54,7 +54,6 @@ namespace DG.Tweening
             const float c1 = 1.70158f, c3 = c1 + 1;
             return ease switch
             {
-                Ease.Linear => t,
                 Ease.InBack => c3 * t * t * t - c1 * t * t,
                 Ease.OutBack => 1 + c3 * MathF.Pow(t - 1, 3) + c1 * MathF.Pow(t - 1, 2),
                 _ => 1 - (1 - t) * (1 - t),

@@ -54,8 +54,6 @@ public sealed class Session : IDisposable
         return http.PostAsync(BaseUrl + page, form).Result.Content.ReadAsStringAsync().Result;
     }
 
-    public byte[] Get(string url) => http.GetByteArrayAsync(BaseUrl + url).Result;
-
     /// <summary>Answers the file dialog the next click opens.</summary>
     public static void Choose(params string[] paths) => Console.SetIn(new StringReader(string.Join("|", paths) + "\n"));
 
