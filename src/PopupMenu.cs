@@ -1,3 +1,4 @@
+using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,38 +66,27 @@ public class PopupMenu : MonoBehaviour
     private void Insert()
     {
         WWWForm form = new WWWForm();
-        string title = Title.text;
-        switch (title)
+        Action reload = null;
+        switch (Title.text)
         {
             case "Unit Details":
                 form.AddField("query", "insert_unit");
+                reload = () => GameManager.instance.UnitsManager.GetUnitData();
                 break;
             case "Lesson Details":
                 form.AddField("query", "insert_lesson");
                 form.AddField("unit_id", _unitId);
+                reload = () => GameManager.instance.LessonsManager.GetLessonData(int.Parse(_unitId));
                 break;
             case "Experiment Details":
                 form.AddField("query", "insert_experiment");
                 form.AddField("lesson_id", _lessonId);
+                reload = () => GameManager.instance.ExperimentsManager.GetExperimentData(int.Parse(_lessonId));
                 break;
         }
         form.AddField("name", NameInput.text);
         form.AddField("description", DescriptionInput.text);
 
-        StartCoroutine(APIManager.instance.SendRequest(form, result =>
-        {
-            switch (title)
-            {
-                case "Unit Details":
-                    GameManager.instance.UnitsManager.GetUnitData();
-                    break;
-                case "Lesson Details":
-                    GameManager.instance.LessonsManager.GetLessonData(int.Parse(_unitId));
-                    break;
-                case "Experiment Details":
-                    GameManager.instance.ExperimentsManager.GetExperimentData(int.Parse(_lessonId));
-                    break;
-            }
-        }));
+        StartCoroutine(APIManager.instance.SendRequest(form, result => reload?.Invoke()));
     }
 }
