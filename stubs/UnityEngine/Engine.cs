@@ -56,12 +56,12 @@ namespace UnityEngine
         /// <summary>Runs frames in real time until nothing is pending, or for at least the given seconds.</summary>
         public static void RunUntilIdle(float minSeconds = 0, float maxSeconds = 30)
         {
-            float start = Time.Now;
+            float start = Time.time;
             do
             {
                 Frame();
                 Thread.Sleep(10);
-            } while ((Pending || Time.Now - start < minSeconds) && Time.Now - start < maxSeconds);
+            } while ((Pending || Time.time - start < minSeconds) && Time.time - start < maxSeconds);
         }
 
         static void Kill(GameObject go)
@@ -101,16 +101,15 @@ namespace UnityEngine
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static float lastFrame;
-        internal static float Now => (float)clock.Elapsed.TotalSeconds;
         /// <summary>Real time, also between frames, so a wait started by a typed command keeps its length.</summary>
-        public static float time => Now;
+        public static float time => (float)clock.Elapsed.TotalSeconds;
         /// <summary>At most 0.05 s, so the first frame after a pause does not jump a tween to its end.</summary>
         public static float deltaTime { get; private set; }
 
         internal static void Tick()
         {
-            deltaTime = Math.Min(Now - lastFrame, 0.05f);
-            lastFrame = Now;
+            deltaTime = Math.Min(time - lastFrame, 0.05f);
+            lastFrame = time;
         }
     }
 
