@@ -28,7 +28,7 @@ public class APIManager : MonoBehaviour
     /// </summary>
     public static IEnumerator Post(string url, WWWForm form, Action<string> result)
     {
-        UnityWebRequest request = UnityWebRequest.Post(url, form);
+        using UnityWebRequest request = UnityWebRequest.Post(url, form);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
@@ -52,10 +53,10 @@ public class DragAndDrop : MonoBehaviour, IPointerClickHandler
         this.itemId = itemId;
         this.experimentId = experiment_id;
 
-        // Expects position text like "x:12.5,y:-40"; float.Parse uses the current culture and
-        // throws on any other shape.
-        Vector2 ptest = new Vector2(float.Parse(position.Split(",")[0].Split(":")[1]),
-            float.Parse(position.Split(",")[1].Split(":")[1]));
+        // Expects position text like "x:12.5,y:-40" with a dot in any culture, and throws on any
+        // other shape.
+        Vector2 ptest = new Vector2(float.Parse(position.Split(",")[0].Split(":")[1], CultureInfo.InvariantCulture),
+            float.Parse(position.Split(",")[1].Split(":")[1], CultureInfo.InvariantCulture));
         parentPos.anchoredPosition = ptest;
 
         StartCoroutine(LoadImage(imageUrl));
@@ -129,7 +130,7 @@ public class DragAndDrop : MonoBehaviour, IPointerClickHandler
 
     IEnumerator LoadImage(string Url)
     {
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(Url);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(Url);
         yield return request.SendWebRequest();
         if (request.result == UnityWebRequest.Result.Success)
         {

@@ -90,6 +90,7 @@ public class EditItems : MonoBehaviour
             GetLabItems.instance.GetItemInDropArea();
             EditItemPanel.DisablePanel();
             _enableEditButon = false;
+            bytes.Clear();
             DestroyImage();
         }));
     }

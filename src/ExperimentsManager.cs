@@ -37,7 +37,8 @@ public class ExperimentsManager : MonoBehaviour
 
     public void GetExperimentData(int LessonId)
     {
-        // Clears the items left from the previously chosen lesson.
+        // Stops the previously chosen lesson's request and listing, and clears its items.
+        StopAllCoroutines();
         RemoveOldExperiment();
 
         WWWForm form = new WWWForm();

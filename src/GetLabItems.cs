@@ -19,6 +19,7 @@ public class GetLabItems : MonoBehaviour
     [SerializeField] private Transform ItemsButtonsParent;
     [SerializeField] private GameObject ItemToDrop;
     [SerializeField]private Transform DropArea;
+    private Sequence _sequence;
 
     /// <summary>
     /// Write-only: assigning a category id immediately clears the button list and requests that
@@ -44,6 +45,8 @@ public class GetLabItems : MonoBehaviour
     #region Item Buttons
     public void GetItems(int CategoryId)
     {
+        // Stops the previous category's buttons that are still to come, and clears those shown.
+        _sequence?.Kill();
         RemoveOldItem();
 
         WWWForm form = new();
@@ -59,7 +62,7 @@ public class GetLabItems : MonoBehaviour
 
             // The list is hidden when the category has no items.
             ItemsButtonsParent.gameObject.SetActive(ItemsArray.QueryResult.Length != 0);
-            var sequence = DOTween.Sequence();
+            var sequence = _sequence = DOTween.Sequence();
 
             foreach (var item in ItemsArray.QueryResult)
             {

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -94,12 +95,12 @@ public class InitProcedureFlowNode : MonoBehaviour
         // Convert x part
 
         string xPart = parts[0].Split(':')[1];
-        // float.Parse uses the current culture, matching how SaveLab formats positions.
-        float x = float.Parse(xPart);
+        // Read with a dot in any culture, as SaveProcedureFlow writes positions.
+        float x = float.Parse(xPart, CultureInfo.InvariantCulture);
 
         // Convert y part
         string yPart = parts[1].Split(':')[1];
-        float y = float.Parse(yPart);
+        float y = float.Parse(yPart, CultureInfo.InvariantCulture);
 
         // Return the Vector2
         return new Vector2(x, y);
@@ -111,7 +112,7 @@ public class InitProcedureFlowNode : MonoBehaviour
     IEnumerator LoadImage(string imageUrl)
     {
 
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(imageUrl);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(imageUrl);
 
         // Send the request
         yield return request.SendWebRequest();

@@ -108,7 +108,7 @@ public class LabItemButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
     IEnumerator LoadImage(string Url)
     {
 
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(Url);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(Url);
 
         // Send the request
         yield return request.SendWebRequest();

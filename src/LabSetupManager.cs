@@ -37,7 +37,7 @@ public class LabSetupManager : MonoBehaviour
     /// </summary>
     public IEnumerator SendRequest(WWWForm form, Action<string> result)
     {
-        UnityWebRequest request = UnityWebRequest.Post(webHostingSetting.LabItemPhpPage, form);
+        using UnityWebRequest request = UnityWebRequest.Post(webHostingSetting.LabItemPhpPage, form);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

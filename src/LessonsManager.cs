@@ -48,7 +48,8 @@ public class LessonsManager : MonoBehaviour
 
     public void GetLessonData(int UnitId)
     {
-        // Clears the items left from the previously chosen unit.
+        // Stops the previously chosen unit's request and listing, and clears its items.
+        StopAllCoroutines();
         RemoveOldLesson();
 
         WWWForm form = new WWWForm();

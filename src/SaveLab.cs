@@ -20,6 +20,7 @@ public class SaveLab : MonoBehaviour
     [SerializeField] private Transform DropArea;
     [SerializeField] private Button SaveButton;
     [SerializeField] private AlertPanel AlertPanel;
+    private List<Coroutine> _requests = new List<Coroutine>();
     void Awake()
     {
         if (Instance == null) Instance = this;
@@ -49,8 +50,7 @@ public class SaveLab : MonoBehaviour
         #region Delete Items
         DeleteItem();
         #endregion
-        // The bench reloads after a fixed 0.5 s, not after the requests finish; replies slower
-        // than that arrive after the reload.
+        // The bench reloads once every request of this save has finished.
         StartCoroutine(ResetItems());
     }
     private void InsertItem()
@@ -66,29 +66,31 @@ public class SaveLab : MonoBehaviour
             form.AddField("item_rotation", FormatRotation(Item.parentPos.rotation));
             form.AddField("item_scale", FormatScale(Item.parentPos.localScale));
 
-            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            _requests.Add(StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
             {
                 AlertPanel.EnablePanel(result);
                 // Items leave the pending list only when their request succeeds, so failed ones
                 // are retried on the next save.
                 ItemToInsert.Remove(Item);
-            }));
+            })));
         }
     }
 
     private string FormatRotation(Quaternion Rotation)
     {
-        return $"X:{Rotation.x},Y:{Rotation.y},Z:{Rotation.z}";
+        return System.FormattableString.Invariant($"X:{Rotation.x},Y:{Rotation.y},Z:{Rotation.z}");
     }
 
     private string FormatScale(Vector3 Scale)
     {
-        return $"X:{Scale.x},Y:{Scale.y},Z:{Scale.z}";
+        return System.FormattableString.Invariant($"X:{Scale.x},Y:{Scale.y},Z:{Scale.z}");
     }
 
     IEnumerator ResetItems()
     {
-        yield return new WaitForSeconds(.5f);
+        var requests = _requests.ToArray();
+        _requests.Clear();
+        foreach (var request in requests) yield return request;
         CurrentItem.Clear();
         GetLabItems.instance.GetItemInDropArea();
     }
@@ -101,11 +103,11 @@ public class SaveLab : MonoBehaviour
             form.AddField("experiment_item_id", Item.selfId);
             form.AddField("item_position", FormatPosition(Item.parentPos.anchoredPosition));
 
-            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            _requests.Add(StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
             {
                 AlertPanel.EnablePanel(result);
                 ItemToUpdate.Remove(Item);
-            }));
+            })));
         }
     }
     private void DeleteItem()
@@ -116,20 +118,19 @@ public class SaveLab : MonoBehaviour
             form.AddField("query", "Delete_Experiment_Items");
             form.AddField("experiment_item_id", Item.selfId);
 
-            StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
+            _requests.Add(StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
             {
                 AlertPanel.EnablePanel(result);
                 ItemToDelete.Remove(Item);
                 CurrentItem.Remove(Item);
-            }));
+            })));
         }
     }
     #endregion
 
     private string FormatPosition(Vector2 Pos)
     {
-        // Produces "X:12.5,Y:-3"; the number text follows the current culture, so a comma decimal
-        // separator would break parsing.
-        return $"X:{Pos.x},Y:{Pos.y}";
+        // Produces "X:12.5,Y:-3" in any culture, as DragAndDrop reads it back.
+        return System.FormattableString.Invariant($"X:{Pos.x},Y:{Pos.y}");
     }
 }

@@ -69,6 +69,6 @@ public class SaveProcedureFlow : MonoBehaviour
     {
         // The "X:..,Y:.." text InitProcedureFlowNode reads back.
         Vector2 Pos = Node.GetComponent<RectTransform>().anchoredPosition;
-        return $"X:{Pos.x},Y:{Pos.y}";
+        return System.FormattableString.Invariant($"X:{Pos.x},Y:{Pos.y}");
     }
 }

@@ -38,6 +38,7 @@ public class UnitsManager : MonoBehaviour
 
     public void GetUnitData()
     {
+        StopAllCoroutines();
         RemoveOldUnit();
         WWWForm form = new WWWForm();
         form.AddField("query", "select_units");

@@ -36,6 +36,8 @@ namespace DG.Tweening
         public Tween SetEase(Ease ease) { this.ease = ease; return this; }
         public Tween From() { isFrom = true; return this; }
         public Tween OnComplete(TweenCallback action) { onComplete = action; return this; }
+        /// <summary>Stops the tween where it is, without its OnComplete.</summary>
+        public void Kill() => Engine.tweens.Remove(this);
 
         /// <summary>Advances the tween; returns true once it has ended.</summary>
         internal virtual bool Tick(float deltaTime)

@@ -27,7 +27,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -44,6 +44,8 @@ namespace UnityEngine.Networking
             new(() => new HttpRequestMessage(HttpMethod.Post, uri) { Content = formData.Content() });
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new() { task = Send() };
+        /// <summary>Nothing native is held here; the reply is read before the request is disposed.</summary>
+        public void Dispose() { }
 
         async Task Send()
         {

@@ -33,7 +33,7 @@ public class BenchTests
         PlayerPrefs.SetInt("ExperimentId", 7);
         s.Open("lab");
         var bench = s.Find("Viewport/Bench").transform;
-        foreach (var (x, y) in new[] { (100, 50), (-200, -100) })
+        foreach (var (x, y) in new[] { (100, 50), (-200.5f, -100) })
         {
             Player.Click(s.Find("Items/ItemButton(Clone)/Button"));
             Player.Mouse(x, y);
@@ -44,7 +44,7 @@ public class BenchTests
 
         s.Open("lab");
         bench = s.Find("Viewport/Bench").transform;
-        Assert.Equal(["(100, 50)", "(-200, -100)"], bench.Cast<Transform>().Select(t => ((RectTransform)t).anchoredPosition.ToString()));
+        Assert.Equal([new Vector2(100, 50), new Vector2(-200.5f, -100)], bench.Cast<Transform>().Select(t => ((RectTransform)t).anchoredPosition));
         Assert.Equal(80, bench.GetChild(0).Find("Image").GetComponent<Image>().sprite.rect.height);
 
         // A saved item moved twice is queued for update once.
@@ -58,6 +58,8 @@ public class BenchTests
         }
         Assert.Single(SaveLab.Instance.ItemToUpdate);
         Player.Click(bench.GetChild(0).Find("Delete").gameObject);
+        // The bench reloads only once the slow replies are in.
+        s.Slow = ["Update_Experiment_Items", "Delete_Experiment_Items"];
         Player.Click(s.ByText("Save Lab"));
         Assert.Equal("{\"QueryResult\":[{\"experiment_item_id\":1,\"experiment_id\":7,\"item_id\":1,\"position\":\"X:300,Y:150\",\"image_url\":\"uploads/1-beaker.png\"}]}",
             s.Post("LabItem.php", "query=Select_Item_From_Experiment", "experiment_id=7"));

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CurriculumTests
@@ -11,10 +12,16 @@ public class CurriculumTests
         s.Post("CurriculumData.php", "query=insert_unit", "name=Matter", "description=States");
         s.Post("CurriculumData.php", "query=insert_lesson", "unit_id=1", "name=Solids", "description=Shapes");
         s.Post("CurriculumData.php", "query=insert_experiment", "lesson_id=1", "name=Melting", "description=Heat ice");
+        s.Post("CurriculumData.php", "query=insert_unit", "name=Energy", "description=Forms");
+        foreach (var lesson in new[] { "Heat", "Light", "Sound" })
+            s.Post("CurriculumData.php", "query=insert_lesson", "unit_id=2", "name=" + lesson, "description=");
         PlayerPrefs.SetInt("ExperimentId", 0);
         s.Open("curriculum");
-        Assert.Equal("Matter|States|1 Lesson|Edit|Delete", s.Texts("Units"));
+        Assert.Equal("Matter|States|1 Lesson|Edit|Delete|Energy|Forms|3 Lesson|Edit|Delete", s.Texts("Units"));
 
+        // Matter chosen while Energy's lessons are still coming in one by one lists only its own.
+        s.ByText("Energy").transform.parent.GetComponent<Button>().onClick.Invoke();
+        Engine.RunUntilIdle(0, 0.15f);
         Player.Click(s.ByText("Matter"));
         Assert.Equal("Solids|Shapes|1 experiments|Edit|Delete", s.Texts("Lessons"));
         Player.Click(s.ByText("Solids"));

@@ -50,7 +50,8 @@ public class LabItemTests
         Player.Choose(s.Find("AddItemPanel/Panel/Category"), 2);
         Player.Click(s.ByText("Save"));
         Assert.Equal("Item successfully added", s.Find("Alert/Panel/Title").GetComponent<TextMeshProUGUI>().text);
-        Assert.Contains("\"name\":\"Flask\",\"description\":\"\",\"dimensions\":\"\",\"category_id\":3,\"image_id\":1,\"image_url\":\"uploads/1-flask.jpg\",\"image_order\":1",
+        // The two uploads are sent at once, so either may be stored first.
+        Assert.Matches("\"name\":\"Flask\",\"description\":\"\",\"dimensions\":\"\",\"category_id\":3,\"image_id\":[12],\"image_url\":\"uploads/[12]-flask.jpg\",\"image_order\":1",
             s.Post("LabItem.php", "query=Select_Item_From_Categories", "categories_id=3"));
         Assert.Equal(200, s.Find("Items/ItemButton(Clone)/Button").GetComponent<Image>().sprite.rect.width);
     }
@@ -60,6 +61,8 @@ public class LabItemTests
     {
         using var s = new Session();
         AddBeaker(s, 3);
+        s.Post("LabItem.php", "query=Add_Item", "name=Flask", "description=", "dimensions=", "categories_id=3");
+        s.Post("LabItem.php", "query=Add_Image", "item_id=2", "image_order=1", "file=@" + Session.Image("flask.jpg", 200, 150));
         s.Open("lab");
         Player.Click(s.ByText("Glassware"));
         Player.Click(s.ByText("Edit Items"));
@@ -75,8 +78,15 @@ public class LabItemTests
 
         Player.Click(s.ByText("Edit Items"));
         Player.Click(s.Find("Items/ItemButton(Clone)/Button/Edit"));
+        Session.Choose(Session.Image("wide.png", 300, 100));
+        Player.Click(s.ByText("Select Image"));
         Player.Click(s.ByText("Delete"));
-        Assert.Equal("{\"QueryResult\":[]}", s.Post("LabItem.php", "query=Select_Item_From_Categories", "categories_id=3"));
-        Assert.False(s.Find("Items").activeSelf);
+
+        // The image picked for the deleted item is not uploaded over the next one's.
+        Player.Click(s.ByText("Edit Items"));
+        Player.Click(s.Find("Items/ItemButton(Clone)/Button/Edit"));
+        Player.Click(s.ByText("Save"));
+        Assert.Equal("{\"QueryResult\":[{\"item_id\":2,\"name\":\"Flask\",\"description\":\"\",\"dimensions\":\"\",\"category_id\":3,\"image_id\":2,\"image_url\":\"uploads/2-flask.jpg\",\"image_order\":1}]}",
+            s.Post("LabItem.php", "query=Select_Item_From_Categories", "categories_id=3"));
     }
 }

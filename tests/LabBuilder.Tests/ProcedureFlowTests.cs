@@ -60,15 +60,16 @@ public class ProcedureFlowTests
 
         Player.Mouse(-100, -160);
         Player.Click(begin.gameObject);
-        Player.Mouse(-50, -100);
+        Player.Mouse(-50.5f, -100);
         Player.Click(begin.gameObject);
         Player.Click(s.ByText("Save Flow"));
 
         string nodes = s.Post("ProcedureFlowData.php", "query=select_procedure_flow_nodes", "experiment_id=5");
-        Assert.Contains("\"node_id\":1,\"experiment_id\":5,\"type_id\":1,\"title\":\"Begin\",\"content\":\"Put on goggles\",\"position\":\"X:-50,Y:100\"", nodes);
+        Assert.Contains("\"node_id\":1,\"experiment_id\":5,\"type_id\":1,\"title\":\"Begin\",\"content\":\"Put on goggles\",\"position\":\"X:-50.5,Y:100\"", nodes);
         Assert.Contains("\"type_id\":3,\"title\":\"Melted?\",\"content\":\"Check the ice\",\"position\":\"X:50,Y:80\",\"image_url\":\"uploads/1-ice.png\"", nodes);
         Assert.Contains("\"type_id\":2,\"title\":\"Heat\",\"content\":\"Check the ice\",\"position\":\"X:0,Y:200\",\"image_url\":\"\"", nodes);
         Assert.Equal(4, s.Find("Nodes").transform.childCount);
+        Assert.Equal(new Vector2(-50.5f, 100), ((RectTransform)s.ByText("Begin").transform.parent).anchoredPosition);
         Assert.Equal(30, s.ByText("Melted?").transform.parent.Find("Image").GetComponent<Image>().sprite.rect.height);
     }
 

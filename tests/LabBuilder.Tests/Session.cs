@@ -1,4 +1,6 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -15,14 +17,28 @@ public sealed class Session : IDisposable
     static readonly HttpClient http = new();
     readonly WebApplication server;
     public readonly string BaseUrl;
+    /// <summary>Queries the server answers a second late, as a slow host does.</summary>
+    public string[] Slow = [];
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
     GameObject root;
 
     public Session(string dataFile = null)
     {
         server = LabServer.Build(dataFile == null ? ["--urls", "http://127.0.0.1:0"] : ["--urls", "http://127.0.0.1:0", dataFile]);
+        server.Use(async (context, next) =>
+        {
+            string query = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync())["query"] : "";
+            if (Slow.Contains(query)) await Task.Delay(1000);
+            await next();
+        });
         server.StartAsync().Wait();
         BaseUrl = server.Urls.First() + "/LabBuilder/";
         Engine.Errors.Clear();
+        // The scripts run as on a machine whose decimal separator is a comma.
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
     }
 
     /// <summary>Starts the scene, or starts it again, as the player does.</summary>
@@ -80,6 +96,7 @@ public sealed class Session : IDisposable
     {
         Close();
         server.StopAsync().Wait();
+        CultureInfo.CurrentCulture = culture;
         Assert.Empty(Engine.Errors);
     }
 }
