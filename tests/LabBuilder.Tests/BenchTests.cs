@@ -38,8 +38,9 @@ public class BenchTests
             Player.Click(s.Find("Items/ItemButton(Clone)/Button"));
             Player.Mouse(x, y);
             Player.Click(bench.GetChild(bench.childCount - 1).gameObject);
+            // One save each: the inserts of one save reach the server in no fixed order.
+            Player.Click(s.ByText("Save Lab"));
         }
-        Player.Click(s.ByText("Save Lab"));
         Assert.Equal("Item placed", s.Find("Alert/Panel/Title").GetComponent<TextMeshProUGUI>().text);
 
         s.Open("lab");
