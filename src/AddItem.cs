@@ -93,7 +93,7 @@ public class AddItem : MonoBehaviour
         // panel stays open.
         if(bytes.Count == 0 || string.IsNullOrWhiteSpace(ItemName.text)) return;
 
-        GetCategorId();
+        GetCategoryId();
         UploadImage();
         AddPanel.DisablePanel();
     }
@@ -101,7 +101,7 @@ public class AddItem : MonoBehaviour
     /// <summary>
     /// Maps dropdown text to ids 1 to 6; any other label leaves CategoryId at its previous value.
     /// </summary>
-    private void GetCategorId()
+    private void GetCategoryId()
     {
         switch (Category.options[Category.value].text)
         {

@@ -64,12 +64,12 @@ public class AddNodePanel : MonoBehaviour
     #region Open Image
     void OpenImage()
     {
-        var Extesions_Types = new[]
+        var extensions = new[]
        {
             new ExtensionFilter("ImageType", "jpg", "png", "jpeg","webp","jfif"),
         };
         // Single-file picker; cancelling gives an empty array and leaves the current image.
-        string[] path = StandaloneFileBrowser.OpenFilePanel("Select File", "", Extesions_Types, false);
+        string[] path = StandaloneFileBrowser.OpenFilePanel("Select File", "", extensions, false);
         if (path.Length > 0)
         {
             _imagebyte = File.ReadAllBytes(path[0]);

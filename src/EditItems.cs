@@ -10,7 +10,7 @@ public class EditItems : MonoBehaviour
     [SerializeField] private AlertPanel EditItemPanel, SuccessfullyPanel;
     [SerializeField] private Button EditButon;
     [SerializeField] private Transform ItemsParent;
-    private bool _enableEditButon;
+    private bool _enableEditButton;
     [SerializeField] private Button SaveButton;
     [SerializeField] private Button DeleteButton;
     [SerializeField] private GameObject ImagePrefab;
@@ -49,11 +49,11 @@ public class EditItems : MonoBehaviour
 
     private void EnableEditButton()
     {
-        _enableEditButon = !_enableEditButon;
+        _enableEditButton = !_enableEditButton;
         // The toggle state is applied to every LabItemButton currently under ItemsParent.
         foreach (var child in ItemsParent.GetComponentsInChildren<LabItemButton>())
         {
-            child.EditButton.gameObject.SetActive(_enableEditButon);
+            child.EditButton.gameObject.SetActive(_enableEditButton);
         }
     }
 
@@ -89,7 +89,7 @@ public class EditItems : MonoBehaviour
             GetLabItems.instance.GetItems(categoryId);
             GetLabItems.instance.GetItemInDropArea();
             EditItemPanel.DisablePanel();
-            _enableEditButon = false;
+            _enableEditButton = false;
             bytes.Clear();
             DestroyImage();
         }));
@@ -154,11 +154,11 @@ public class EditItems : MonoBehaviour
     {
         // CategoryId is sent to the server, while refreshes use categoryId, the category the item
         // was loaded with.
-        GetCategorId();
+        GetCategoryId();
         UpdateItem();
     }
 
-    private void GetCategorId()
+    private void GetCategoryId()
     {
         switch (Category.options[Category.value].text)
         {
@@ -206,7 +206,7 @@ public class EditItems : MonoBehaviour
                 GetLabItems.instance.GetItems(categoryId);
                 GetLabItems.instance.GetItemInDropArea();
                 EditItemPanel.DisablePanel();
-                _enableEditButon = false;
+                _enableEditButton = false;
                 DestroyImage();
             }
         }));
@@ -228,7 +228,7 @@ public class EditItems : MonoBehaviour
             GetLabItems.instance.GetItems(categoryId);
             GetLabItems.instance.GetItemInDropArea();
             EditItemPanel.DisablePanel();
-            _enableEditButon = false;
+            _enableEditButton = false;
             bytes.Clear();
             DestroyImage();
         }));

@@ -42,8 +42,8 @@ public class GetCategories : MonoBehaviour
             // null.
             foreach (Categorie categ in temp.QueryResult)
             {
-                GameObject buttonCatrgory = Instantiate(CategoryButtonsPrefab, CategoryButtonsParent);
-                buttonCatrgory.GetComponent<CategoryButton>().init(categ);
+                GameObject categoryButton = Instantiate(CategoryButtonsPrefab, CategoryButtonsParent);
+                categoryButton.GetComponent<CategoryButton>().init(categ);
             }
         }));
     }

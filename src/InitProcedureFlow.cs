@@ -102,17 +102,17 @@ public class InitProcedureFlow : MonoBehaviour
 
                 // Sockets are matched to node socket targets by direction name; every target with
                 // that direction gets the same data.
-                foreach (var noteSocketdata in item.sockets)
+                foreach (var socketData in item.sockets)
                 {
                     foreach (var nodeSocket in CurrentNode.GetComponentsInChildren<SocketTarget>())
                     {
                         // Compares the enum's name text, so server direction strings must match
                         // enum names exactly, including case.
-                        if (nodeSocket.Direction.ToString() == noteSocketdata.direction)
+                        if (nodeSocket.Direction.ToString() == socketData.direction)
                         {
-                            nodeSocket.SelfId = noteSocketdata.socket_id;
-                            nodeSocket.LinkedTargetId = noteSocketdata.linked_sockets_id;
-                            nodeSocket.text = noteSocketdata.notes;
+                            nodeSocket.SelfId = socketData.socket_id;
+                            nodeSocket.LinkedTargetId = socketData.linked_sockets_id;
+                            nodeSocket.text = socketData.notes;
                         }
                     }
                 }

@@ -23,7 +23,7 @@ public class LabItemButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
     [SerializeField] private Transform PointToHover;
 
     private Transform _parentDropArea;
-    private GameObject _itempToDrop;
+    private GameObject _itemToDrop;
 
     private Transform _hoverMenu;
     private FadeAnimation _fadeAnimation;
@@ -62,13 +62,13 @@ public class LabItemButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
     public void OnPointerClick(PointerEventData eventData)
     {
        // Each click adds another copy; the new object gets id 0 because it has no server row yet.
-       var  _CurrentPrefab = Instantiate(_itempToDrop, _parentDropArea.transform);
+       var  _CurrentPrefab = Instantiate(_itemToDrop, _parentDropArea.transform);
         var InitObject = _CurrentPrefab.GetComponentInChildren<DragAndDrop>();
         InitObject.init(0, _item_id, PlayerPrefs.GetInt("ExperimentId"), Image.sprite);
     }
     public void init(item item, GameObject ItemToDrop)
     {
-        _itempToDrop = ItemToDrop;
+        _itemToDrop = ItemToDrop;
 
         _item_id = item.item_id;
         _category_id = item.category_id;
