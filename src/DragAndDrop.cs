@@ -55,9 +55,9 @@ public class DragAndDrop : MonoBehaviour, IPointerClickHandler
 
         // Expects position text like "x:12.5,y:-40" with a dot in any culture, and throws on any
         // other shape.
-        Vector2 ptest = new Vector2(float.Parse(position.Split(",")[0].Split(":")[1], CultureInfo.InvariantCulture),
+        Vector2 savedPosition = new Vector2(float.Parse(position.Split(",")[0].Split(":")[1], CultureInfo.InvariantCulture),
             float.Parse(position.Split(",")[1].Split(":")[1], CultureInfo.InvariantCulture));
-        parentPos.anchoredPosition = ptest;
+        parentPos.anchoredPosition = savedPosition;
 
         StartCoroutine(LoadImage(imageUrl));
         // Contains check stops a reloaded item from being listed twice in CurrentItem.

@@ -36,11 +36,11 @@ public class GetCategories : MonoBehaviour
         _form.AddField("query", "Select_Item_Categories");
         StartCoroutine(LabSetupManager.instance.SendRequest(_form, result =>
         {
-            CategorieArray temp = JsonUtility.FromJson<CategorieArray>(result);
+            CategorieArray categories = JsonUtility.FromJson<CategorieArray>(result);
             
-            // Throws if the response has no QueryResult array, since temp.QueryResult would be
-            // null.
-            foreach (Categorie categ in temp.QueryResult)
+            // Throws if the response has no QueryResult array, since categories.QueryResult would
+            // be null.
+            foreach (Categorie categ in categories.QueryResult)
             {
                 GameObject categoryButton = Instantiate(CategoryButtonsPrefab, CategoryButtonsParent);
                 categoryButton.GetComponent<CategoryButton>().init(categ);

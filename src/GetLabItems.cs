@@ -71,8 +71,8 @@ public class GetLabItems : MonoBehaviour
                 sequence.AppendCallback(() =>
                 {
                     var CurrentPrefab = Instantiate(ItemsButtonsPrefab, ItemsButtonsParent.transform);
-                    var init = CurrentPrefab.GetComponentInChildren<LabItemButton>();
-                    init.init(item, ItemToDrop);
+                    var button = CurrentPrefab.GetComponentInChildren<LabItemButton>();
+                    button.init(item, ItemToDrop);
                 }); sequence.AppendInterval(0.05f);
             }
         })));
@@ -102,9 +102,9 @@ public class GetLabItems : MonoBehaviour
             {
 
                 var CurrentPrefab = Instantiate(ItemToDrop, DropArea.transform);
-                var init = CurrentPrefab.GetComponentInChildren<DragAndDrop>();
+                var dragAndDrop = CurrentPrefab.GetComponentInChildren<DragAndDrop>();
                 // image_url is relative and joined to BaseUrl without adding a separator.
-                init.InitFormCloud(item.experiment_item_id, item.item_id, item.experiment_id, item.position, LabSetupManager.instance.webHostingSetting.BaseUrl + item.image_url);
+                dragAndDrop.InitFormCloud(item.experiment_item_id, item.item_id, item.experiment_id, item.position, LabSetupManager.instance.webHostingSetting.BaseUrl + item.image_url);
             }
         })));
     }

@@ -62,9 +62,9 @@ public class LabItemButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
     public void OnPointerClick(PointerEventData eventData)
     {
        // Each click adds another copy; the new object gets id 0 because it has no server row yet.
-       var  _CurrentPrefab = Instantiate(_itemToDrop, _parentDropArea.transform);
-        var InitObject = _CurrentPrefab.GetComponentInChildren<DragAndDrop>();
-        InitObject.init(0, _item_id, PlayerPrefs.GetInt("ExperimentId"), Image.sprite);
+        var CurrentPrefab = Instantiate(_itemToDrop, _parentDropArea.transform);
+        var dragAndDrop = CurrentPrefab.GetComponentInChildren<DragAndDrop>();
+        dragAndDrop.init(0, _item_id, PlayerPrefs.GetInt("ExperimentId"), Image.sprite);
     }
     public void init(item item, GameObject ItemToDrop)
     {
