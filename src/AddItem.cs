@@ -137,13 +137,12 @@ public class AddItem : MonoBehaviour
         StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
         {
             // The item's response body is sent back verbatim as item_id for each image upload.
-            string itemResult = result;
             int i = 1;
             foreach (KeyValuePair<string,byte[]> bytesfile in bytes)
             {
                 WWWForm formData = new WWWForm();
                 formData.AddField("query", "Add_Image");
-                formData.AddField("item_id", itemResult);
+                formData.AddField("item_id", result);
                 // image_order counts from 1 in dictionary enumeration order. Each upload fires
                 // independently, so the success alert can appear once per image.
                 formData.AddField("image_order", i.ToString());

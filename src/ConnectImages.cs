@@ -17,7 +17,6 @@ public class ConnectImages : MonoBehaviour
         // forced to 0 so every line point lies on that plane.
         Vector3 pointA = new Vector3(Camera.main.ScreenToWorldPoint(nodeA.position).x, Camera.main.ScreenToWorldPoint(nodeA.position).y, 0);
         Vector3 pointB = new Vector3(Camera.main.ScreenToWorldPoint(nodeB.position).x, Camera.main.ScreenToWorldPoint(nodeB.position).y, 0);
-        Vector3 direction = (pointB - pointA).normalized;
 
         Vector3 midPoint = (pointA + pointB) / 2 + Vector3.up * curveHeight;
         test.position = Camera.main.WorldToScreenPoint(midPoint);

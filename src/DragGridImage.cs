@@ -65,7 +65,7 @@ public class DragGridImage : MonoBehaviour,IDragHandler, IPointerEnterHandler, I
 
     private void Update()
     {
-        if ((_isHover == false)) return;
+        if (_isHover == false) return;
         
         if (Input.mouseScrollDelta.y != 0)
         {

@@ -63,7 +63,7 @@ public class EditItems : MonoBehaviour
         // Each call adds another image preview, and DestroyImage removes them all once a save or
         // delete succeeds.
         GameObject spawnedPrefab = Instantiate(ImagePrefab, ImageParent.transform);
-        Image = spawnedPrefab.gameObject.transform.GetChild(0).GetChild(0).GetComponent<Image>();
+        Image = spawnedPrefab.transform.GetChild(0).GetChild(0).GetComponent<Image>();
         EditItemPanel.EnablePanel("Edit Item");
         itemId = _itemId;
         categoryId = _categoryId;

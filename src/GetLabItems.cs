@@ -55,27 +55,27 @@ public class GetLabItems : MonoBehaviour
 
         // The callback runs only when the request succeeds, so on a failed request the old buttons
         // stay cleared and nothing is shown.
-        StartCoroutine(LabSetupManager.instance.SendRequest(form, (Action<string>)(result =>
+        StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
         {
 
             var ItemsArray = JsonUtility.FromJson<ItemsArray>(result);
 
             // The list is hidden when the category has no items.
             ItemsButtonsParent.gameObject.SetActive(ItemsArray.QueryResult.Length != 0);
-            var sequence = _sequence = DOTween.Sequence();
+            _sequence = DOTween.Sequence();
 
             foreach (var item in ItemsArray.QueryResult)
             {
                 // Buttons are created one per 0.05 s so they appear in turn; ten items take about
                 // half a second to fill in.
-                sequence.AppendCallback(() =>
+                _sequence.AppendCallback(() =>
                 {
                     var CurrentPrefab = Instantiate(ItemsButtonsPrefab, ItemsButtonsParent.transform);
                     var button = CurrentPrefab.GetComponentInChildren<LabItemButton>();
                     button.init(item, ItemToDrop);
-                }); sequence.AppendInterval(0.05f);
+                }); _sequence.AppendInterval(0.05f);
             }
-        })));
+        }));
     }
     #endregion
 
@@ -93,7 +93,7 @@ public class GetLabItems : MonoBehaviour
         // The experiment comes from PlayerPrefs; an unset key reads as 0.
         form.AddField("experiment_id", PlayerPrefs.GetInt("ExperimentId"));
 
-        StartCoroutine(LabSetupManager.instance.SendRequest(form, (Action<string>)(result =>
+        StartCoroutine(LabSetupManager.instance.SendRequest(form, result =>
         {
 
             var ItemsArray = JsonUtility.FromJson<ExperimentItemArray>(result);
@@ -106,7 +106,7 @@ public class GetLabItems : MonoBehaviour
                 // image_url is relative and joined to BaseUrl without adding a separator.
                 dragAndDrop.InitFormCloud(item.experiment_item_id, item.item_id, item.experiment_id, item.position, LabSetupManager.instance.webHostingSetting.BaseUrl + item.image_url);
             }
-        })));
+        }));
     }
     #endregion
 

@@ -117,9 +117,7 @@ public class LabItemButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
         {
             Texture2D texture = DownloadHandlerTexture.GetContent(request);
 
-            Sprite showSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-
-            Image.sprite = showSprite;
+            Image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
         else
         {

@@ -63,7 +63,6 @@ namespace UnityEngine
         readonly int id = ++lastId;
         internal readonly List<Component> components = new();
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
