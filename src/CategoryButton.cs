@@ -9,7 +9,6 @@ public class CategoryButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 {
     [SerializeField] private TextMeshProUGUI TextInButton;
     private string Description;
-    private Categorie _categorieDetails;
 
     private Transform _hoverMenu;
     private FadeAnimation _fadeAnimation;
